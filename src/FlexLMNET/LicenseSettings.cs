@@ -6,6 +6,7 @@ using System.Text;
 using System.Xml.Serialization;
 using System.Management;
 using System.Collections;
+using System.Collections.Generic;
 
 namespace FlexLMNET
 {
@@ -92,6 +93,40 @@ namespace FlexLMNET
                 }
             }
             return success;
+        }
+
+        /// <summary>
+        /// Merge a raw activation into the license, leaving out lines already there,
+        /// and write LicenseSettings data into Xml-file
+        /// </summary>
+        /// <param name="rawLicense">raw activation text</param>
+        /// <returns>count of FEATURE and INCREMENT records, -1 if problem occurs</returns>
+        public int MergeRawLicense(string rawLicense)
+        {
+            List<string> lines = new List<string>();
+            int count = 0;
+            foreach (string line in (License + "\n" + rawLicense.Replace("\r", "")).Split('\n'))
+            {
+                if (line.Trim().Length == 0 || lines.Contains(line) ||
+                    line == LS_StartLicense.Trim() || line == LS_EndLicense.Trim())
+                {
+                    continue;
+                }
+                lines.Add(line);
+                if (line.StartsWith("FEATURE") || line.StartsWith("INCREMENT"))
+                {
+                    count++;
+                }
+            }
+
+            string oldLicense = License;
+            License = LS_StartLicense + String.Join("\n", lines.ToArray()) + LS_EndLicense;
+            if (WriteLicenseIntoLicenFile() != 0)
+            {
+                License = oldLicense;
+                return -1;
+            }
+            return count;
         }
 
         /// <summary>
@@ -213,9 +248,11 @@ namespace FlexLMNET
         {
             try
             {
-                FileStream fStream = new FileStream(LS_Xmlpath, FileMode.Open, FileAccess.ReadWrite);
-                FileSecurity fs = fStream.GetAccessControl();
-                fStream.Close();
+                FileSecurity fs;
+                using (FileStream fStream = new FileStream(LS_Xmlpath, FileMode.Open, FileAccess.ReadWrite))
+                {
+                    fs = fStream.GetAccessControl();
+                }
                 // Add modding the BuiltinUsersSid's priveleges to give absolute file access
                 try
                 {
