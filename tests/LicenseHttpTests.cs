@@ -53,7 +53,7 @@ namespace Security.Tests
         }
 
         [Fact]
-        public void PostLicenseRequestSendsIdsAndReturnsLicenseText()
+        public async Task PostLicenseRequestSendsIdsAndReturnsLicenseText()
         {
             Task<string> request;
             string url = Serve(FulfillResponse("<licenseText>FEATURE f vendor 1.0 permanent</licenseText>"), out request);
@@ -62,7 +62,7 @@ namespace Security.Tests
             Assert.Equal("FEATURE f vendor 1.0 permanent", text);
 
             XmlDocument sent = new XmlDocument();
-            sent.LoadXml(request.Result);
+            sent.LoadXml(await request);
             Assert.Equal("ENT-1", sent.GetElementsByTagName("id")[0].InnerText);
             Assert.Equal("DISK_SERIAL_NUM=abc", sent.GetElementsByTagName("nodelock")[0].InnerText);
         }
