@@ -328,7 +328,7 @@ namespace FlexLMNET
         public long LM_MergeRAWLicenseIntoLicenseFile(string newRawLicense, out string errStr)
         {
             errStr = "";
-            if (String.IsNullOrEmpty(newRawLicense) || newRawLicense.Trim().Length == 0)
+            if (String.IsNullOrWhiteSpace(newRawLicense))
             {
                 errStr = "The raw license is empty.";
                 return 0;
