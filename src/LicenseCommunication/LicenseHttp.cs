@@ -83,8 +83,8 @@ namespace LicenseCommunication
                 // The request is encoded as ASCII even though the XML declaration and content type
                 // say UTF-8; any non-ASCII character in the entitlement or lock ID becomes '?' on
                 // the wire.
-                System.Text.ASCIIEncoding a = new System.Text.ASCIIEncoding();
-                byte[] postData = a.GetBytes(reqstr);
+                System.Text.ASCIIEncoding ascii = new System.Text.ASCIIEncoding();
+                byte[] postData = ascii.GetBytes(reqstr);
 
                 string contentType = "text/xml; charset=utf-8";
 
@@ -102,11 +102,10 @@ namespace LicenseCommunication
                 byte[] response = (byte[])responseBuffer;
                 // Only the first responseBufferLength bytes are decoded, because the COM call
                 // reports the valid length separately from the buffer it hands back.
-                licenseText = a.GetString(response, 0, (int)responseBufferLength);
+                licenseText = ascii.GetString(response, 0, (int)responseBufferLength);
 			}
-			catch(Exception e)
+			catch(Exception)
 			{
-                string s1 = e.Message;
                 // Any exception from the COM object or the decoding counts as a connection
                 // failure, and licenseText stays empty.
                 sc = ErrorCode.FAILED_TO_CONNECT_SERVER;
@@ -147,9 +146,8 @@ namespace LicenseCommunication
 				requestStr = requestStr.Replace('\0',' ');
 				requestStr = requestStr.Trim();
 			}
-			catch(Exception e)
+			catch(Exception)
 			{
-                string s1 = e.Message;
                 sc = ErrorCode.FAILED_TO_COMPOSE_SOAP_REQUEST;
 			}//eof try-catch block
 
@@ -179,16 +177,16 @@ namespace LicenseCommunication
 				//if there is an error message, return its details
 				if(licenseText == "")
 				{
-					XmlNode tmpNode = docMan.GetXmlNode("error",0);
+					XmlNode errNode = docMan.GetXmlNode("error",0);
 					string errNodeStr = "";
-					if(tmpNode!=null)
+					if(errNode!=null)
 					{
-						for(int i=0;i<tmpNode.ChildNodes.Count;i++)
+						for(int i=0;i<errNode.ChildNodes.Count;i++)
 						{
 							// Each child of the error node is flattened to "name=value," with a
 							// trailing comma, e.g. "index=0,name=InvalidHostId,arg=...,".
-							errNodeStr+=tmpNode.ChildNodes[i].Name +
-										"="+tmpNode.ChildNodes[i].InnerText+	",";
+							errNodeStr+=errNode.ChildNodes[i].Name +
+										"="+errNode.ChildNodes[i].InnerText+	",";
 						}
 						//let all error fall into soap error 
 						//client software should print out punch line
@@ -205,9 +203,8 @@ namespace LicenseCommunication
 					}
 				}//endif license text is empty
 			}
-			catch(Exception e)
+			catch(Exception)
 			{
-                string s1 = e.Message;
                 sc = ErrorCode.FAILED_TO_LOAD_SOAP_RETURN;
                 // If the response cannot be parsed, the raw response is returned as the text, just
                 // as when nothing is recognised.
