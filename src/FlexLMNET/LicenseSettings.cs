@@ -163,9 +163,9 @@ namespace FlexLMNET
                 xs.Serialize(textWriter, this);
                 FlexLMNETWrapper.LogEvent("Succuessfully update the license file");
             }
-            catch (Exception e_2)
+            catch (Exception e)
             {
-                FlexLMNETWrapper.LogEvent("  Failed to write license file, exception thrown:\r\n" + e_2.Message);
+                FlexLMNETWrapper.LogEvent("  Failed to write license file, exception thrown:\r\n" + e.Message);
                 retval = -1;
             }
             finally
@@ -219,8 +219,7 @@ namespace FlexLMNET
             }
             catch (Exception e)
 			{
-				string Msg = string.Format("InitiateSettings - license file from previous installation not found\n");
-				FlexLMNETWrapper.LogEvent(Msg);
+				FlexLMNETWrapper.LogEvent("InitiateSettings - license file from previous installation not found\n");
                 FlexLMNETWrapper.LogEvent("Exception " + e.Message);
                 FlexLMNETWrapper.LogEvent("in LicenseSettings, exit");
                 return false;
@@ -269,10 +268,10 @@ namespace FlexLMNET
                  // Add modding the WorldSid's priveleges to give absolute file access
                 try
                 {
-                    SecurityIdentifier usersSid = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
-                    IdentityReference usersreference = usersSid.Translate(typeof(NTAccount));
-                    FileSystemAccessRule usersRule = new FileSystemAccessRule(usersreference, FileSystemRights.FullControl, AccessControlType.Allow);
-                    fs.AddAccessRule(usersRule);
+                    SecurityIdentifier worldSid = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
+                    IdentityReference worldReference = worldSid.Translate(typeof(NTAccount));
+                    FileSystemAccessRule worldRule = new FileSystemAccessRule(worldReference, FileSystemRights.FullControl, AccessControlType.Allow);
+                    fs.AddAccessRule(worldRule);
                 }
                 catch (Exception e)
                 {
@@ -380,10 +379,10 @@ namespace FlexLMNET
                 ManagementObjectSearcher searchProcedure = new ManagementObjectSearcher(new SelectQuery(wmiQuery));
                 foreach (ManagementObject mobjPartition in searchProcedure.Get())
                 {
-                    string wdl1 = mobjPartition.GetPropertyValue("Dependent").ToString();
-                    string wdl2 = mobjPartition.GetPropertyValue("Antecedent").ToString();
+                    string logicalDisk = mobjPartition.GetPropertyValue("Dependent").ToString();
+                    string partition = mobjPartition.GetPropertyValue("Antecedent").ToString();
                     //if the reference contains our logical drive, find the respective physicaldrive
-                    if (wdl1.IndexOf(lookfor) != -1)
+                    if (logicalDisk.IndexOf(lookfor) != -1)
                     {
                         //now find the drive that contains our partition
                         //select * from wmi Win32_DiskDriveToDiskPartition
@@ -391,15 +390,14 @@ namespace FlexLMNET
                         ManagementObjectSearcher searcherPart = new ManagementObjectSearcher(new SelectQuery(wmiQuery));
                         foreach (ManagementObject mobjDrive in searcherPart.Get())
                         {
-                            string pdl1 = mobjDrive.GetPropertyValue("Antecedent").ToString();
-                            if (mobjDrive.GetPropertyValue("Dependent").ToString() == wdl2)
+                            string physicalDrive = mobjDrive.GetPropertyValue("Antecedent").ToString();
+                            if (mobjDrive.GetPropertyValue("Dependent").ToString() == partition)
                             {
                                 //if this is the partition that we use, check the hashtable for its serial number
-                                ICollection kys = ht.Keys;
-                                foreach (string ky in kys)
+                                foreach (string key in ht.Keys)
                                 {
-                                    if (pdl1.IndexOf(ky) != -1)
-                                        return ht[ky].ToString();
+                                    if (physicalDrive.IndexOf(key) != -1)
+                                        return ht[key].ToString();
                                 }
                             }
 
