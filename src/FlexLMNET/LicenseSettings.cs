@@ -353,7 +353,7 @@ namespace FlexLMNET
         /// <returns>Serial number of the physical drive holding the given logical drive</returns>
         public static string GetSerialNumber(string Disk)
         {
-            string oldSN = "";
+            string defaultSN = "";
             try
             {
                 // Get a list of all physical serial numbers, that are present in the system.
@@ -365,8 +365,8 @@ namespace FlexLMNET
                 {
                     //save off the serial number
                     string sn = mo.GetPropertyValue("SerialNumber").ToString().Trim();
-                    if (0 == oldSN.Length) // default to first serial number
-                        oldSN = sn;
+                    if (0 == defaultSN.Length) // default to first serial number
+                        defaultSN = sn;
                     //drop the \\.\PHYSICALDRIVE# from the tag to get the number
                     string tag = mo.GetPropertyValue("Tag").ToString().Trim("\\.".ToCharArray());
 
@@ -413,7 +413,7 @@ namespace FlexLMNET
 
 
             // Return a default serial number, if none found...
-            return oldSN;
+            return defaultSN;
         }
  	
 	}
